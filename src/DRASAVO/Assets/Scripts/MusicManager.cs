@@ -1,0 +1,52 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MusicManager : MonoBehaviour
+{
+    public static MusicManager music;
+    public List<AudioClip> tracks = new List<AudioClip>();
+
+    private AudioSource audioSource;
+
+    void Awake()
+    {
+        if (music == null)
+        {
+            music = this;
+            DontDestroyOnLoad(gameObject);
+        }
+        else if (music != this)
+        {
+            Destroy(gameObject);
+        }
+
+        audioSource = gameObject.GetComponent<AudioSource>();
+    }
+
+    void Start()
+    {
+        if (tracks.Count > 0)
+        {
+            ChooseSong();
+        }
+    }
+
+    void Update()
+    {
+        
+    }
+
+    void ChooseSong()
+    {
+        audioSource.clip = tracks[Random.Range(0, tracks.Count)];
+        audioSource.Play();
+        StartCoroutine(Song());
+    }
+
+    IEnumerator Song()
+    {
+        yield return new WaitForSeconds(audioSource.clip.length);
+        ChooseSong();
+    }
+}
