@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SpeechBubble : MonoBehaviour
+{
+    public TMPro.TextMeshProUGUI text;
+}
