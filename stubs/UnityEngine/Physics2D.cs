@@ -19,10 +19,14 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force, Impulse }
 
-    // Mass 1: a force changes the velocity over the next physics step, an impulse at once.
+    public enum RigidbodyConstraints2D { None, FreezePositionY = 2 }
+
+    // Mass 1: a force changes the velocity over the next physics step, an impulse at once; drag slows it.
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
+        public float drag;
+        public RigidbodyConstraints2D constraints;
         internal Vector2 force;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -98,8 +102,12 @@ namespace UnityEngine
         {
             foreach (Rigidbody2D body in Engine.All<Rigidbody2D>())
             {
-                body.velocity += body.force * Time.fixedDeltaTime;
+                body.velocity = (body.velocity + body.force * Time.fixedDeltaTime) * (1 / (1 + body.drag * Time.fixedDeltaTime));
                 body.force = Vector2.zero;
+                if (body.constraints == RigidbodyConstraints2D.FreezePositionY)
+                {
+                    body.velocity.y = 0;
+                }
                 body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
             }
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
