@@ -85,6 +85,8 @@ namespace UnityEngine
         }
 
         public static void DontDestroyOnLoad(GameObject target) { target.kept = true; }
+        public static T FindObjectOfType<T>() where T : Object { return Engine.All<T>().FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return Engine.All<T>(); }
     }
 
     public class GameObject : Object
