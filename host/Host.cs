@@ -56,13 +56,10 @@ public static class Host
     {
         List<string> words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
         float seconds = 0.5f;
-        if (words.Count > 1 && float.TryParse(words[words.Count - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+        if (words.Count > 1 && float.TryParse(words[words.Count - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float last))
         {
+            seconds = last;
             words.RemoveAt(words.Count - 1);
-        }
-        else
-        {
-            seconds = 0.5f;
         }
         foreach (string word in words.Where(word => !Click(word)))
         {
