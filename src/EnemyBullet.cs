@@ -48,6 +48,7 @@ public class EnemyBullet : MonoBehaviour
                 Destroy(gameObject);
             }
         }
+        lastPos = transform.position;
         Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.up * 0.5f);
     }
 

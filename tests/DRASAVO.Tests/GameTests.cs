@@ -251,6 +251,11 @@ public class GameTests
         Enemy enemy = Object.FindObjectOfType<Enemy>();
         MovePlayer(7);
         Until(() => Object.FindObjectOfType<EnemyBullet>() != null);
+        Until(() => Object.FindObjectOfType<EnemyBullet>().transform.position.x < 10);
+        MovePlayer(12);
+        Frames(3);
+        Assert.Equal(100, Game.health);
+        MovePlayer(7);
         Until(() => Object.FindObjectOfType<EnemyBullet>() == null);
         Assert.Equal(90, Game.health);
 
