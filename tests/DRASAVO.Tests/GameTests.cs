@@ -56,9 +56,11 @@ public class GameTests
         Game.health = 5;
         Game.keys = 3;
         Game.ammo = 7;
+        (Game.reputation, Game.ammoInClip) = (-4, 6);
         Play("New");
         Assert.Equal("LEVEL 1", Scene);
         Assert.Equal((100, 0, 0), (Game.health, Game.keys, Game.ammo));
+        Assert.Equal((1, 0), (Game.reputation, Game.ammoInClip));
         Assert.Equal(0, Game.player.transform.position.x);
     }
 
