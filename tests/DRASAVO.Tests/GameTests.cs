@@ -234,7 +234,7 @@ public class GameTests
         Play("e");
         Assert.True(doors[1].open);
         Assert.Equal(0, Game.keys);
-        Assert.True(File.Exists(SavePath));
+        Assert.Equal(2, JsonUtility.FromJson<ObjectList>(File.ReadAllText(SavePath)).doors.Count(door => door.open));
 
         MovePlayer(9);
         Game.keys = 1;
