@@ -196,9 +196,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Saved Player Data");
 
         //Writing Data To File
-        ObjectList data = new ObjectList();
-        data = lists;
-        File.WriteAllText(Application.persistentDataPath + "/Save.ken", JsonUtility.ToJson(data));
+        File.WriteAllText(Application.persistentDataPath + "/Save.ken", JsonUtility.ToJson(lists));
 
         Debug.Log("Finished Saving Data");
     }
